@@ -194,6 +194,15 @@ namespace KNmCnoavBD.Tests
         }
 
         [Fact]
+        public void Sin_reintento_una_conexion_perdida_avisa_la_inactividad()
+        {
+            proxy.BuscarFechaServidor();
+            servidor.Reiniciar();
+            COMException e = Assert.Throws<COMException>(() => proxy.BuscarFechaServidor());
+            Assert.EndsWith("El tiempo de inactividad ha sido superado, por favor ingrese nuevamente", e.Message);
+        }
+
+        [Fact]
         public void Un_fallo_del_servidor_llega_como_COMException()
         {
             COMException e = Assert.Throws<COMException>(() => proxy.AS_GetParams("no_existe", ref owner));
