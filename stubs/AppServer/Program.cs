@@ -50,6 +50,16 @@ namespace AppServer
             return renglones;
         }
 
+        //Devuelve el primer dato; si viene vacio, 1 y el error
+        private static int PrimerDato(string llamada, object[] pDataIN, string error, out object[] pDataOUT, out string pStError)
+        {
+            string dato = Convert.ToString(pDataIN[0]);
+            Anotar(llamada, dato);
+            pDataOUT = new object[] { dato };
+            pStError = dato == "" ? error : "";
+            return dato == "" ? 1 : 0;
+        }
+
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
             Anotar("AS_ApplyUpdates", ProviderName);
@@ -113,11 +123,7 @@ namespace AppServer
 
         public int ProgramLogin(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
-            string usuario = Convert.ToString(pDataIN[0]);
-            Anotar("ProgramLogin", usuario);
-            pDataOUT = new object[] { usuario };
-            pStError = usuario == "" ? "Falta el usuario" : "";
-            return usuario == "" ? 1 : 0;
+            return PrimerDato("ProgramLogin", pDataIN, "Falta el usuario", out pDataOUT, out pStError);
         }
 
         public int Generic(object[] pDataIN, out object[] pDataOUT)
@@ -158,11 +164,7 @@ namespace AppServer
 
         public int EjecutarSQL(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
-            string sentencia = Convert.ToString(pDataIN[0]);
-            Anotar("EjecutarSQL", sentencia);
-            pDataOUT = new object[] { sentencia };
-            pStError = sentencia == "" ? "Falta la sentencia SQL" : "";
-            return sentencia == "" ? 1 : 0;
+            return PrimerDato("EjecutarSQL", pDataIN, "Falta la sentencia SQL", out pDataOUT, out pStError);
         }
     }
 }
