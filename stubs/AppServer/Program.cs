@@ -30,6 +30,7 @@ namespace AppServer
         }
     }
 
+    //Mono solo lleva al cliente el texto de un FaultException con IncludeExceptionDetailInFaults
     [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession, IncludeExceptionDetailInFaults = true)]
     public class ServidorAplicaciones : IAppServerService
     {
