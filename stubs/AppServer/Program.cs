@@ -24,7 +24,7 @@ namespace AppServer
         public static ServiceHost Iniciar(int puerto)
         {
             ServiceHost host = new ServiceHost(typeof(ServidorAplicaciones));
-            host.AddServiceEndpoint(typeof(IAppServerService), new NetTcpBinding(SecurityMode.None), "net.tcp://localhost:" + puerto + "/");
+            host.AddServiceEndpoint(typeof(IAppServerService), new NetTcpBinding(SecurityMode.Transport), "net.tcp://localhost:" + puerto + "/");
             host.Open();
             return host;
         }
