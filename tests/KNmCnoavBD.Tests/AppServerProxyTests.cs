@@ -9,7 +9,8 @@ using Xunit;
 
 namespace KNmCnoavBD.Tests
 {
-    //El servidor de aplicaciones sustituto, en este proceso y en un puerto libre
+    //El servidor de aplicaciones sustituto, en este proceso y en un puerto libre, uno por prueba:
+    //Mono descarta una conexion que llega desde el puerto de una sesion anterior aun no cerrada
     public class Servidor : IDisposable
     {
         public readonly int Puerto;
@@ -33,25 +34,25 @@ namespace KNmCnoavBD.Tests
 
         public void Dispose()
         {
-            host.Abort();
+            host.Close();
         }
     }
 
-    public class AppServerProxyTests : IClassFixture<Servidor>, IDisposable
+    public class AppServerProxyTests : IDisposable
     {
-        private readonly Servidor servidor;
+        private readonly Servidor servidor = new Servidor();
         private readonly AppServerProxy proxy = new AppServerProxy();
         private object owner;
 
-        public AppServerProxyTests(Servidor servidor)
+        public AppServerProxyTests()
         {
-            this.servidor = servidor;
             proxy.Set_Appserver("localhost", servidor.Puerto.ToString());
         }
 
         public void Dispose()
         {
             proxy.Dispose();
+            servidor.Dispose();
         }
 
         private int Login(string usuario, out object salida, out string error)
