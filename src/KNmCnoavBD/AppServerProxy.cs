@@ -134,7 +134,7 @@ namespace KNmCnoavBD
             }
             catch (TimeoutException e)
             {
-                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + MensajeInactividad);
             }
             catch (Exception e)
             {
@@ -159,7 +159,7 @@ namespace KNmCnoavBD
             }
             catch (TimeoutException e)
             {
-                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + MensajeInactividad);
             }
             catch (Exception e)
             {
@@ -184,7 +184,7 @@ namespace KNmCnoavBD
             }
             catch (TimeoutException e)
             {
-                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + MensajeInactividad);
             }
             catch (Exception e)
             {
@@ -210,7 +210,7 @@ namespace KNmCnoavBD
             }
             catch (TimeoutException e)
             {
-                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + MensajeInactividad);
             }
             catch (Exception e)
             {
@@ -234,7 +234,7 @@ namespace KNmCnoavBD
             }
             catch (TimeoutException e)
             {
-                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + MensajeInactividad);
             }
             catch (Exception e)
             {
@@ -242,7 +242,7 @@ namespace KNmCnoavBD
             }
         }
 
-        private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+        private string MensajeInactividad = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
@@ -327,11 +327,11 @@ namespace KNmCnoavBD
             }
             catch (CommunicationException e)
             {
-                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + MensajeInactividad);
             }
             catch (TimeoutException e)
             {
-                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + MensajeInactividad);
             }
             catch (Exception e)
             {
@@ -351,11 +351,11 @@ namespace KNmCnoavBD
             }
             catch (CommunicationException e)
             {
-                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (TimeoutException e)
             {
-                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception e)
             {
@@ -375,11 +375,11 @@ namespace KNmCnoavBD
             }
             catch (CommunicationException e)
             {
-                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (TimeoutException e)
             {
-                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception e)
             {
@@ -403,11 +403,11 @@ namespace KNmCnoavBD
             }
             catch (CommunicationException e)
             {
-                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (TimeoutException e)
             {
-                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception e)
             {
@@ -430,11 +430,11 @@ namespace KNmCnoavBD
             }
             catch (CommunicationException e)
             {
-                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (TimeoutException e)
             {
-                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception e)
             {
@@ -455,11 +455,11 @@ namespace KNmCnoavBD
             }
             catch (CommunicationException e)
             {
-                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (TimeoutException e)
             {
-                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception e)
             {
