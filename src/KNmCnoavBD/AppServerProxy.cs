@@ -420,9 +420,7 @@ namespace KNmCnoavBD
             try
             {
                 object[] pData = (object[])pDataIN;
-                int pInE = com.GenerarRMT(pData);
-
-                return pInE;
+                return com.GenerarRMT(pData);
             }
             catch (System.ServiceModel.FaultException e)
             {
